@@ -193,7 +193,7 @@ public class GameTests
         {
             float score = Global.Score;
             long ticks = GlobalTimer.Instance.NTicks;
-            while (GlobalTimer.Instance.NTicks == ticks)
+            for (int frames = 0; frames < 10 && GlobalTimer.Instance.NTicks == ticks; frames++)
                 host.Step();
             Assert.Equal(score + 5e-4f * TestChild.Instance.Position.DistanceTo(TestMom.Instance.Position), Global.Score, 3);
         }
@@ -217,10 +217,10 @@ public class GameTests
         Assert.Contains(MomSpeech.Instance.Text, questions);
 
         StartChase(host, new Vector2(5000, 5000));
-        while (GlobalTimer.Instance.NTicks < 39)
+        for (int frames = 0; frames < 300 && GlobalTimer.Instance.NTicks < 39; frames++)
             host.Step();
         Assert.Equal("Come back here!", MomSpeech.Instance.Text);
-        while (GlobalTimer.Instance.NTicks < 40)
+        for (int frames = 0; frames < 10 && GlobalTimer.Instance.NTicks < 40; frames++)
             host.Step();
         Assert.Equal("", MomSpeech.Instance.Text);
     }
@@ -230,8 +230,10 @@ public class GameTests
     {
         var host = Level();
         StartChase(host, new Vector2(688, 96));
+        host.Run("wait", 12);
         TestMom.Instance.Position = new Vector2(600, 96);
         host.Run("wait", 1);
+        Assert.True(Global.Score > 0);
         Vector2 caughtAt = TestMom.Instance.Position;
         Assert.True(host.Tree.Paused);
         Assert.Equal(Global.GameState.Caught, Global.State);
