@@ -67,7 +67,7 @@ namespace Godot
         public AudioStream Stream { get; set; }
         public bool Playing { get; private set; }
 
-        public void Play(float fromPosition = 0)
+        public void Play()
         {
             Playing = true;
             GD.Print("sound ", Name, ": ", Stream?.ResourcePath);
@@ -81,7 +81,7 @@ namespace Godot
         public AudioStream Stream { get; set; }
         public bool Playing { get; private set; }
 
-        public void Play(float fromPosition = 0)
+        public void Play()
         {
             Playing = true;
             GD.Print("sound ", Name, ": ", Stream?.ResourcePath);
