@@ -41,7 +41,7 @@ namespace Godot
         /// The shortest way over the cells whose tile has a navigation polygon, in steps to the four
         /// neighbours: start, the centres of the cells between, end; empty when there is none.
         /// </summary>
-        public Vector2[] GetSimplePath(Vector2 start, Vector2 end, bool optimize = true)
+        public Vector2[] GetSimplePath(Vector2 start, Vector2 end, bool optimize)
         {
             List<TileMap> maps = GetChildren().OfType<TileMap>().ToList();
             TileMap map = maps[0];

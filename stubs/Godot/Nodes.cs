@@ -46,7 +46,7 @@ namespace Godot
     public class AnimationPlayer : Node
     {
         public string CurrentAnimation { get; private set; } = "";
-        public void Play(string name = "") => CurrentAnimation = name;
+        public void Play(string name) => CurrentAnimation = name;
     }
 
     public class Resource : Object
