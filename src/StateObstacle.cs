@@ -40,9 +40,8 @@ public class StateObstacle : Node2D, IObstacle
             return;
         }
 
-        // Needs both the child in range and the accept action held; activation can repeat every
-        // frame while held.
-        if (!Input.IsActionPressed("ui_accept"))
+        // Needs both the child in range and the accept action pressed; holding it activates once.
+        if (!Input.IsActionJustPressed("ui_accept"))
         {
             return;
         }

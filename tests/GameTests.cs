@@ -107,13 +107,18 @@ public class GameTests
         Assert.False(obstacle.GetNode<RandomPlayer>("Debris_sound").Playing);
 
         TestChild.Instance.Position = new Vector2(720, 224);
-        host.Run("space", 1);
+        Input.ActionPress("ui_accept");
+        host.Step();
         Assert.True(obstacle.IsOn);
         Assert.True(obstacle.GetNode<Sprite>("OnSprite").Visible);
         Assert.False(obstacle.GetNode<Sprite>("OffSprite").Visible);
         Assert.False(obstacle.GetNode<CollisionShape2D>("OnCollision").Disabled);
         Assert.True(obstacle.GetNode<CollisionShape2D>("OffCollision").Disabled);
         Assert.True(obstacle.GetNode<RandomPlayer>("Debris_sound").Playing);
+        obstacle.GetNode<RandomPlayer>("Debris_sound").Stop();
+        host.Run("wait", 5);
+        Input.ActionRelease("ui_accept");
+        Assert.False(obstacle.GetNode<RandomPlayer>("Debris_sound").Playing);
         Assert.Equal("[Floor]", Tile(800, 224));
         Assert.Equal("[Floor] Blocked", Tile(864, 224));
     }
