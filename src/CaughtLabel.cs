@@ -6,7 +6,7 @@ using Godot;
 public class CaughtLabel : Label
 {
     public static CaughtLabel Instance;
-    public static string[] weekDays = new string[]  {
+    public static string[] DefeatSentences = new string[]  {
         "Santa's not coming this year!",
         "Stop your shenanigans!",
         "Sometimes, I hate you.",
@@ -25,9 +25,9 @@ public class CaughtLabel : Label
     public void ChangeDefeatSentence()
     {
         // Upper bound is exclusive, so every sentence can be drawn and the index stays in range.
-        int nChosen = Global.RNG.Next(0, weekDays.Length);
+        int nChosen = Global.RNG.Next(0, DefeatSentences.Length);
         // The restart hint is always appended, whichever sentence is drawn.
-        Text = weekDays[nChosen]+"\nPress Space to restart.";
+        Text = DefeatSentences[nChosen]+"\nPress Space to restart.";
     }
 
 }

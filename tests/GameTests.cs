@@ -243,7 +243,7 @@ public class GameTests
         Assert.True(host.Tree.Paused);
         Assert.Equal(Global.GameState.Caught, Global.State);
         Assert.True(GUI.Caught.Visible);
-        Assert.Contains(CaughtLabel.Instance.Text, CaughtLabel.weekDays.Select(line => line + "\nPress Space to restart."));
+        Assert.Contains(CaughtLabel.Instance.Text, CaughtLabel.DefeatSentences.Select(line => line + "\nPress Space to restart."));
         Node level = host.Tree.CurrentScene;
         Assert.True(level.GetParent().GetNode<AudioStreamPlayer>("Global/GameOverSound").Playing);
 
