@@ -80,9 +80,9 @@ public class TestMom : KinematicBody2D
     }
 
     /// <summary>
-    /// seconds is not read; NTicks is compared directly.
+    /// The nTicks argument is not read; GlobalTimer's NTicks is compared directly.
     /// </summary>
-    public void AdaptSpeed(long seconds)
+    public void AdaptSpeed(long nTicks)
     {
         if (GlobalTimer.Instance.NTicks < introTicks)
         {
