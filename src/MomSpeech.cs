@@ -91,11 +91,11 @@ public class MomSpeech : Label
 
         if (ShoppingListIsPlural[nChosen])
         {
-            Instance.Text = string.Format(SentenceDistract[nChosen]);
+            Instance.Text = SentenceDistract[nChosen];
         }
         else
         {
-            Instance.Text = string.Format(SentenceDistract[nChosen]);
+            Instance.Text = SentenceDistract[nChosen];
         }
         Instance.LastTimeSpeech = GlobalTimer.Instance.NTicks;
     }

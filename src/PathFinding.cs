@@ -39,12 +39,11 @@ public class PathFinding : Navigation2D
     public Vector2[] GetPath(Vector2 start,Vector2 end)
     {
         // The third argument asks Navigation2D to optimise the returned path.
-        Vector2[] result = GetSimplePath(start, end, true);
-        return result;
+        return GetSimplePath(start, end, true);
     }
 
     /// <summary>
-    /// Called when an obstacle is useed. It blocks the tile instantaneously in the navigation system
+    /// Called when an obstacle is used. It blocks the tile instantaneously in the navigation system
     /// </summary>
     /// <param name="position"></param>
     public void Block(Vector2 position)

@@ -131,8 +131,7 @@ public class TestMom : KinematicBody2D
         else
             direction = Vector2.Zero;
 
-        Vector2 newVelocity = this.MoveAndSlide(speed * direction);
-        return newVelocity;
+        return this.MoveAndSlide(speed * direction);
     }
 
 
