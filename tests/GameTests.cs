@@ -145,7 +145,7 @@ public class GameTests
         Assert.Equal(Global.GameState.Caught, Global.State);
         // The wall from the top to row 6 sends her below it.
         Assert.True(frames > 60);
-        Assert.Equal(700f, mom.Get("speed"));
+        Assert.Equal((float)TestMom.introSpeed, mom.Get("speed"));
     }
 
     [Fact]
@@ -154,12 +154,12 @@ public class GameTests
         StartChase(Level(), new Vector2(5000, 5000));
         GlobalTimer.Instance.NTicks = 98;
         GlobalTimer.Instance.Tick();
-        Assert.Equal(700f, TestMom.Instance.Get("speed"));
+        Assert.Equal((float)TestMom.introSpeed, TestMom.Instance.Get("speed"));
         Assert.NotEqual("Right now young man!", MomSpeech.Instance.Text);
 
         Global.Score = 250;
         GlobalTimer.Instance.Tick();
-        Assert.Equal(850f + Global.Score / 2.5f, TestMom.Instance.Get("speed"));
+        Assert.Equal(TestMom.baseSpeed + Global.Score / 2.5f, TestMom.Instance.Get("speed"));
         Assert.Equal("Right now young man!", MomSpeech.Instance.Text);
         MomSpeech.Instance.Text = "";
         GlobalTimer.Instance.Tick();
@@ -200,7 +200,7 @@ public class GameTests
             long ticks = GlobalTimer.Instance.NTicks;
             for (int frames = 0; frames < 10 && GlobalTimer.Instance.NTicks == ticks; frames++)
                 host.Step();
-            Assert.Equal(score + 5e-4f * TestChild.Instance.Position.DistanceTo(TestMom.Instance.Position), Global.Score, 3);
+            Assert.Equal(score + GlobalTimer.Instance.coef * TestChild.Instance.Position.DistanceTo(TestMom.Instance.Position), Global.Score, 3);
         }
         Assert.Equal($"Score = {(int)Global.Score}", ScoreCounter.Instance.Text);
         var left = Node<Steam>("GUI/Top/Pin/AngerBar/LeftSteam");
@@ -222,10 +222,10 @@ public class GameTests
         Assert.Contains(MomSpeech.Instance.Text, questions);
 
         StartChase(host, new Vector2(5000, 5000));
-        for (int frames = 0; frames < 300 && GlobalTimer.Instance.NTicks < 39; frames++)
+        for (int frames = 0; frames < 300 && GlobalTimer.Instance.NTicks < MomSpeech.DurationSpeech - 1; frames++)
             host.Step();
         Assert.Equal("Come back here!", MomSpeech.Instance.Text);
-        for (int frames = 0; frames < 10 && GlobalTimer.Instance.NTicks < 40; frames++)
+        for (int frames = 0; frames < 10 && GlobalTimer.Instance.NTicks < MomSpeech.DurationSpeech; frames++)
             host.Step();
         Assert.Equal("", MomSpeech.Instance.Text);
     }
